@@ -71,8 +71,7 @@ namespace Installation
 
                 //添加打印机
                 string command = "rundll32 printui.dll,PrintUIEntry /if /b \"K660\" /f .\\K660.inf /r \"lpt1:\" /m \"K660\"";
-                // The .inf path is relative, so it resolves against the current directory that cmd
-                // inherits, not necessarily the executable's folder.
+                // The .inf path is relative: cmd runs in the program's own folder, which holds K660.inf.
                 Process pRecord = new Process();
                  
                 pRecord.StartInfo.FileName = "cmd.exe";
@@ -81,6 +80,7 @@ namespace Installation
                 pRecord.StartInfo.RedirectStandardOutput = true;
                 pRecord.StartInfo.RedirectStandardError = true;
                 pRecord.StartInfo.CreateNoWindow = true;
+                pRecord.StartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
                  
                 pRecord.Start();
                 // Appending &exit ends cmd after the command runs; without it cmd keeps waiting

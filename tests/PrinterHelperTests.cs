@@ -30,8 +30,10 @@ namespace Installation
         public void InstallAddsK660AsDefault()
         {
             Cups("lpadmin", "-x K660");
+            // Started from another folder, as from a shortcut: K660.inf beside the program is still found.
+            string elsewhere = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
-            Assert.Equal(Properties.Resources.CMSG_PRINTER_ADD, ClickInstall(AppDomain.CurrentDomain.BaseDirectory));
+            Assert.Equal(Properties.Resources.CMSG_PRINTER_ADD, ClickInstall(elsewhere));
             Assert.Contains("system default destination: K660", Cups("lpstat", "-d"));
         }
 
@@ -39,10 +41,17 @@ namespace Installation
         public void InstallWithoutDriverFileFails()
         {
             Cups("lpadmin", "-x K660");
-            string empty = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-
-            Assert.Equal(Properties.Resources.CMSG_PRINTER_ADD_FAILED, ClickInstall(empty));
-            Assert.DoesNotContain("K660", Cups("lpstat", "-p"));
+            string driver = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "K660.inf");
+            File.Move(driver, driver + ".away");
+            try
+            {
+                Assert.Equal(Properties.Resources.CMSG_PRINTER_ADD_FAILED, ClickInstall(AppDomain.CurrentDomain.BaseDirectory));
+                Assert.DoesNotContain("K660", Cups("lpstat", "-p"));
+            }
+            finally
+            {
+                File.Move(driver + ".away", driver);
+            }
         }
 
         [Fact]
